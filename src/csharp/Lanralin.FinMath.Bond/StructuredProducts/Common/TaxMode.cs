@@ -1,0 +1,10 @@
+namespace Lanralin.FinMath.Bond 
+{
+	public enum TaxMode {
+		None,
+		Gross,
+		Net,
+		RelativeGross,
+		NetTaxRefine
+	}
+}
