@@ -10,6 +10,7 @@ namespace Lanralin.FinMath.Bond
 		public void LoadFromFile(string fileName)
 		{
 			XmlDocument xmlDocument = new XmlDocument();
+			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance) ;
 			StreamReader streamReader = new StreamReader(
 				fileName, Encoding.GetEncoding("ISO-8859-8-I"));
 			string text = streamReader.ReadToEnd();
