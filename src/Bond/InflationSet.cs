@@ -314,6 +314,7 @@ namespace Lanralin.FinMath.Bond
             if (m_CpiInflationDateCache == null || !m_CpiInflationDateCache.BelongsTo(nextMonthInf,startDate))
             {
                 m_CpiInflationDateCache = new CpiInflationDateCache(nextMonthInf, startDate);
+                m_LastInflationHold = new LastInflationHold();
             }
 
             double ret;
@@ -355,7 +356,7 @@ namespace Lanralin.FinMath.Bond
             if (
                 (m_LastInflationHold.StartDate == current) &&
                 (m_LastInflationHold.EndDate != DateTime.MinValue) &&
-                (end >= m_LastInflationHold.EndDate)
+                (end > m_LastInflationHold.EndDate)
                 )
             {
                 inflation = m_LastInflationHold.Inflation;
