@@ -163,7 +163,7 @@ namespace Lanralin.FinMath.Bond
             clean_cache();
             m_CpiRate = cpi;
             m_CpiDate = cpiDate;
-            bool ret = false;
+            bool ret = true;
             if (!string.IsNullOrEmpty(season))
             {
                 ret = TrySetSeasonsFromString(season);
@@ -200,6 +200,7 @@ namespace Lanralin.FinMath.Bond
 
         private void ResetCpiSeasons()
         {
+            CpiSeasonalSum = 12.0;
             for (int i = 0; i < 12; i++)
             {
                 CpiSeasonal[i] = 1.0;
@@ -573,6 +574,10 @@ namespace Lanralin.FinMath.Bond
             cpiData.CpiSeasonal = CpiSeasonal.Clone() as double[];
             cpiData.CpiSeasonalSum = CpiSeasonalSum;
             cpiData.IsLoaded = IsLoaded;
+            cpiData.m_CpiDate = m_CpiDate;
+            cpiData.m_CpiRate = m_CpiRate;
+            foreach (KeyValuePair<Period, double> kv in m_PeriodInflation)
+                cpiData.AddInfPeriod((Period)kv.Key.Clone(), kv.Value);
             return cpiData;
         }
 

@@ -32,6 +32,10 @@ namespace Lanralin.FinMath.Tests
             Assert.Equal((1.005 * 1.003 * (1 + 0.002 * 26 / 31) - 1) * 100, Inflation(set, new DateTime(2026, 4, 10)), 10);
             Assert.Equal((1.005 * 1.003 * 1.002 * (1 + may / 100 * 5 / 30) - 1) * 100, Inflation(set, new DateTime(2026, 4, 20)), 10);
             Assert.Equal((1.01 * 1.003 - 1) * 100, Inflation(set, new DateTime(2026, 3, 15), 1.0), 10);
+
+            var copy = (InflationSet)set.Clone();
+            Assert.Equal(100.0, copy.CpiRate);
+            Assert.Equal(0.5, Inflation(copy, new DateTime(2026, 2, 15)), 10);
         }
 
         [Fact]
@@ -46,6 +50,10 @@ namespace Lanralin.FinMath.Tests
             Assert.Equal((Math.Pow(1.024, 2.0 / 13) - 1) * 100, set.GetMonthInflation("cpi", 2026, 5, double.NaN, out errs), 10);
             Assert.Equal((Math.Pow(1.036, 1.0 / 13) - 1) * 100, set.GetMonthInflation("cpi", 2027, 7, double.NaN, out errs), 10);
             Assert.Equal(0.0, set.GetMonthInflation("usd", 2026, 2, double.NaN, out errs));
+
+            // No season string: every month weighs the same, a twelfth of the year.
+            Assert.True(set.InitInflation(100.0, CpiDate, "", 2.4, ""));
+            Assert.Equal((Math.Pow(1.024, 1.0 / 12) - 1) * 100, set.GetMonthInflation("cpi", 2026, 5, double.NaN, out errs), 10);
         }
 
         [Fact]
