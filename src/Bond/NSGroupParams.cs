@@ -104,7 +104,7 @@ namespace Lanralin.FinMath.Bond
 		public double zcDiscount(double time)
 		{
 			double t1 =	zcYield(time); 
-			return 	Math.Exp(t1/100*time);
+			return 	Math.Exp(-t1/100*time);
 		}
 
     }

@@ -15,7 +15,7 @@ namespace Lanralin.FinMath.Tests
             double yield = 5.0 - 1.0 * (1 - e) / 2 + 0.5 * ((1 - e) / 2 - e);
 
             Assert.Equal(yield, ns.zcYield(4.0), 12);
-            Assert.Equal(Math.Exp(yield / 100 * 4.0), ns.zcDiscount(4.0), 12);
+            Assert.Equal(Math.Exp(-yield / 100 * 4.0), ns.zcDiscount(4.0), 12);
         }
 
         private static BSComputations AtTheMoney()
@@ -40,6 +40,11 @@ namespace Lanralin.FinMath.Tests
             Assert.Equal(0.2, bs.CalcImpliedVolatility(true, call), 3);
             Assert.Equal(0.2, bs.CalcImpliedVolatility(false, put), 3);
             Assert.Equal(100.0, bs.CalcImpliedStockPrice(true, call, 0.2), 3);
+
+            // Half a year: d2 = 0.035 / (0.2 * sqrt(0.5)) - 0.2 * sqrt(0.5) = 0.106066, rho = X t e^(-rt) N(d2) / 100
+            bs.Init(100.0, 100.0, Math.Exp(0.05) - 1.0, 182.5, 1.0);
+            bs.CalcBSPrice(true, 0.2, out delta, out omega, out gamma, out vega, out theta, out rho);
+            Assert.Equal(0.5 * Math.Exp(-0.025) * 0.542235, rho, 5);
         }
 
         [Fact]

@@ -88,7 +88,7 @@ namespace Lanralin.FinMath.BScalc
 			gamma = ntag / (Sr * sqt);
 			vega = ntag * Sr * qt / 100.0;
 			theta = -ntag * Sr * sigma / (2 * qt) - r * exprtx * nd2;
-			rho = exprtx * nd2 / 100.0;
+			rho = exprtx * t * nd2 / 100.0;
 			
 			// apply multiplier to all
 			delta *= Mult;
