@@ -102,8 +102,7 @@ namespace Lanralin.FinMath.BScalc
 		
 		public double CalcBSPrice(bool iscall, double sigma)
 		{
-			double a,b,c,d,e,f;
-			return CalcBSPrice(iscall,sigma,out a,out b,out c,out d,out e,out f);
+			return CalcBSPrice(iscall,sigma,out _,out _,out _,out _,out _,out _);
 		}
 		
 		private double CalcPutImpliedVolatility(double putprice)
@@ -130,7 +129,7 @@ namespace Lanralin.FinMath.BScalc
 				if (Math.Abs(errr) < (0.0005) )
 					return sigma; // done NR
 				
-				double vega = 0.39894228 * Sr * qt * Math.Exp(-0.5 * d1 * d1); // n'(d1) * Sr * sqrt(t)
+				double vega = sqrt1over2pi * Sr * qt * Math.Exp(-0.5 * d1 * d1); // n'(d1) * Sr * sqrt(t)
 				if (Math.Abs(vega) < 0.0000000001) return 0.0;
 				
 				sigma += errr/vega; // Newton - Raphson step
@@ -163,7 +162,7 @@ namespace Lanralin.FinMath.BScalc
 				if (Math.Abs(errr) < (0.0005) )
 					return sigma; // done NR
 				
-				double vega = 0.39894228 * Sr * qt * Math.Exp(-0.5 * d1 * d1); // n'(d1) * Sr * sqrt(t)
+				double vega = sqrt1over2pi * Sr * qt * Math.Exp(-0.5 * d1 * d1); // n'(d1) * Sr * sqrt(t)
 				if (Math.Abs(vega) < 0.0000000001) return 0.0;
 				
 				sigma += errr/vega; // Newton - Raphson step
@@ -188,7 +187,7 @@ namespace Lanralin.FinMath.BScalc
 		public double CalcImpliedStockPrice(bool iscall, double price, double sigma)
 		{
 			if (price <= 0d || double.IsNaN(price) || sigma <=0 || double.IsNaN(sigma))
-				return 0.0f;
+				return 0.0;
 			
 			// moneyness to premium. 
 			double opsr = X + price / Mult;
@@ -207,9 +206,7 @@ namespace Lanralin.FinMath.BScalc
 				logsxrt = Math.Log(Sr/X) + rt;
 				exprtx = Math.Exp(-rt)*X;
 				
-				double a,b,c,d,g,h;
-
-				double currPrice = CalcBSPrice(iscall, sigma, out a,out b,out c, out d,out g,out h);
+				double currPrice = CalcBSPrice(iscall, sigma, out double delta,out _,out _, out _,out _,out _);
 				// restore
 				Sr = xSr;
 				logsxrt = xlogsxrt;
@@ -219,10 +216,10 @@ namespace Lanralin.FinMath.BScalc
 				if (Math.Abs(price-currPrice) < 0.000001)
 					return opsr * Math.Exp(baser*t);
 
-				if (Math.Abs(a) < 0.00001) 
+				if (Math.Abs(delta) < 0.00001) 
 					return 0.0;
 
-				opsr -= (currPrice - price) / a; // Newton - Raphson step
+				opsr -= (currPrice - price) / delta; // Newton - Raphson step
 			}
 			return 0.0;
 		}
