@@ -12,7 +12,7 @@ namespace Lanralin.FinMath.Bond
             {
                 m_StartDate = startDate;
                 m_NextMonthInf = nextMonthInf;
-                m_Iflation = new Dictionary<DateTime, double>();
+                m_Inflation = new Dictionary<DateTime, double>();
             }
 
             public double NextMonthInf { get { return m_NextMonthInf; } }
@@ -27,10 +27,10 @@ namespace Lanralin.FinMath.Bond
             public bool SetDateInflation(DateTime dt, double inf, double nextMonthInf, DateTime startDate)
             {
                 if (!BelongsTo(nextMonthInf, startDate)) return false;
-                if (!m_Iflation.ContainsKey(dt))
-                    m_Iflation.Add(dt, inf);
+                if (!m_Inflation.ContainsKey(dt))
+                    m_Inflation.Add(dt, inf);
                 else
-                    m_Iflation[dt] = inf;
+                    m_Inflation[dt] = inf;
                 return true;
             }
 
@@ -42,7 +42,7 @@ namespace Lanralin.FinMath.Bond
                     return double.NaN;
                 }
 
-                if (!m_Iflation.TryGetValue(dt, out inf))
+                if (!m_Inflation.TryGetValue(dt, out inf))
                 {
                     return double.NaN;
                 }
@@ -50,7 +50,7 @@ namespace Lanralin.FinMath.Bond
             }
 
 
-            private Dictionary<DateTime, double> m_Iflation;
+            private Dictionary<DateTime, double> m_Inflation;
 
             private DateTime m_StartDate;
             private double m_NextMonthInf = double.NaN;
@@ -79,12 +79,12 @@ namespace Lanralin.FinMath.Bond
 
             public override bool Equals(object obj)
             {
-                Period perd2 = obj as Period;
-                if (null == perd2)
+                Period other = obj as Period;
+                if (null == other)
                 {
                     return false;
                 }
-                return (Name == perd2.Name && Month == perd2.Month && Year == perd2.Year);
+                return (Name == other.Name && Month == other.Month && Year == other.Year);
             }
 
             public override int GetHashCode()
@@ -182,14 +182,14 @@ namespace Lanralin.FinMath.Bond
         {
             if (string.IsNullOrEmpty(s)) return false;
             CpiSeasonalSum = 0;
-            string[] tv1 = Regex.Split(s,@"\s+");
-            if (tv1.Length < CpiSeasonal.Length)
+            string[] seasons = Regex.Split(s,@"\s+");
+            if (seasons.Length < CpiSeasonal.Length)
             {
                 return false;
             }
             for (int i = 0; i < CpiSeasonal.Length; i++)
             {
-                if (!Double.TryParse(tv1[i], out CpiSeasonal[i]))
+                if (!Double.TryParse(seasons[i], out CpiSeasonal[i]))
                 {
                     return false;
                 }
@@ -211,13 +211,13 @@ namespace Lanralin.FinMath.Bond
         {
             m_PeriodInflation.Clear();
             if (string.IsNullOrEmpty(s)) return true;
-            string[] sTmp = Regex.Split(s, @"\s*;\s*");
-            for (int i = 0; i < sTmp.Length; i++)
+            string[] periods = Regex.Split(s, @"\s*;\s*");
+            for (int i = 0; i < periods.Length; i++)
             {
-                if (string.IsNullOrEmpty(sTmp[i])) continue;
-                if (!TrySetMonthlyInf(sTmp[i]))
+                if (string.IsNullOrEmpty(periods[i])) continue;
+                if (!TrySetMonthlyInf(periods[i]))
                 {
-                    if (!TrySetYearlyInf(sTmp[i]))
+                    if (!TrySetYearlyInf(periods[i]))
                     {
                         return false;
                     }
@@ -501,8 +501,8 @@ namespace Lanralin.FinMath.Bond
             }
 
             double val = ratio / sum;
-            double infalationMonth = Math.Pow(1.0 + yearInf / 100, val);
-            return (infalationMonth - 1.0) * 100;
+            double inflationMonth = Math.Pow(1.0 + yearInf / 100, val);
+            return (inflationMonth - 1.0) * 100;
         }
 
         private double GetCpiSeasonalRatio(string linkAsset, int month, out string errs)
@@ -540,8 +540,8 @@ namespace Lanralin.FinMath.Bond
                 errs = "get inflation for a year: bad year " + year;
                 return false;
             }
-            Period perdKey = new Period("cpi", year, 0);
-            bool ret = m_PeriodInflation.TryGetValue(perdKey, out inflation);
+            Period periodKey = new Period("cpi", year, 0);
+            bool ret = m_PeriodInflation.TryGetValue(periodKey, out inflation);
             if (double.IsNaN(inflation)) { inflation = 0; }
             return ret;
         }
@@ -557,8 +557,8 @@ namespace Lanralin.FinMath.Bond
                 errs = string.Format("get inflation for a month: bad month({0}) or year({1}) ", month, year);
                 return false;
             }
-            Period perdKey = new Period(linkAsset, year, month);
-            bool ret = m_PeriodInflation.TryGetValue(perdKey, out inflation);
+            Period periodKey = new Period(linkAsset, year, month);
+            bool ret = m_PeriodInflation.TryGetValue(periodKey, out inflation);
             if (double.IsNaN(inflation)) { inflation = 0; }
             return ret;
 
