@@ -39,32 +39,32 @@ namespace Lanralin.FinMath.Bond
             if (!IsValid(m_Year, m_Month))
                 return;
 
-            DateTime date1 = DateTime.MinValue;
+            DateTime date = DateTime.MinValue;
 
             if (m_Day > DateTime.DaysInMonth(m_Year, m_Month))
                 if (m_MoveForward)
-                    date1 = new DateTime(m_Year, m_Month, 1).AddMonths(1);
+                    date = new DateTime(m_Year, m_Month, 1).AddMonths(1);
                 else
-                    date1 = new DateTime(m_Year, m_Month, DateTime.DaysInMonth(m_Year, m_Month));
+                    date = new DateTime(m_Year, m_Month, DateTime.DaysInMonth(m_Year, m_Month));
             else
             {
                 if (m_Day < 1)
                     m_Day = 1;
-                date1 = new DateTime(m_Year, m_Month, m_Day);
+                date = new DateTime(m_Year, m_Month, m_Day);
             }
 
             if (null == m_BizDays)
             {
-                m_Date = date1;
+                m_Date = date;
                 return;
             }
 
-            int value = 1;
+            int step = 1;
             if (!m_MoveForward)
-                value = -1;
+                step = -1;
 
-            for (; !m_BizDays.IsBizDay(date1); date1 = date1.AddDays(value)) { }
-            m_Date = date1;
+            for (; !m_BizDays.IsBizDay(date); date = date.AddDays(step)) { }
+            m_Date = date;
         }
 
         static bool IsValid(int year, int month, int day)
@@ -120,13 +120,12 @@ namespace Lanralin.FinMath.Bond
             get { return m_Year; }
             set
             {
-                int year1 = value;
-                if (!IsValid(year1, m_Month))
+                if (!IsValid(value, m_Month))
                 {
                     SetDate(DateTime.MinValue);
                     return;
                 }
-                m_Year = year1;
+                m_Year = value;
                 SetToDate();
 
             }
@@ -136,13 +135,12 @@ namespace Lanralin.FinMath.Bond
             get { return m_Month; }
             set
             {
-                int month1 = value;
-                if (!IsValid(m_Year, month1))
+                if (!IsValid(m_Year, value))
                 {
                     SetDate(DateTime.MinValue);
                     return;
                 }
-                m_Month = month1;
+                m_Month = value;
                 SetToDate();
             }
         }
@@ -151,12 +149,12 @@ namespace Lanralin.FinMath.Bond
             get { return m_Day; }
             set
             {
-                int day1 = value;
-                if (day1 > 31)
-                    day1 = 31;
-                else if (day1 < 1)
-                    day1 = 1;
-                m_Day = day1;
+                int day = value;
+                if (day > 31)
+                    day = 31;
+                else if (day < 1)
+                    day = 1;
+                m_Day = day;
                 SetToDate();
             }
         }
