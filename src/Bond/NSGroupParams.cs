@@ -103,8 +103,8 @@ namespace Lanralin.FinMath.Bond
 
 		public double zcDiscount(double time)
 		{
-			double t1 =	zcYield(time); 
-			return 	Math.Exp(-t1/100*time);
+			double yield = zcYield(time);
+			return Math.Exp(-yield/100*time);
 		}
 
     }

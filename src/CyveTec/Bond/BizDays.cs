@@ -62,13 +62,13 @@ namespace Lanralin.FinMath.Bond
 			if (xmlElement == null)
 				throw new CoupException("BizDays: LoadFromXml");
 			var elementList = xmlElement.SelectNodes("weekend");
-			DayOfWeek iWeedEnd ;
+			DayOfWeek weekendDay ;
 			foreach (XmlElement element in elementList )
 			{
-				iWeedEnd = (DayOfWeek) Enum.Parse(typeof(DayOfWeek) , element["day"].InnerText , true) ;
-				if (! m_WeekBDays.ContainsKey(iWeedEnd))
+				weekendDay = (DayOfWeek) Enum.Parse(typeof(DayOfWeek) , element["day"].InnerText , true) ;
+				if (! m_WeekBDays.ContainsKey(weekendDay))
 					throw new CoupException("BizDays: LoadFromXml");
-				m_WeekBDays[iWeedEnd] = false ;
+				m_WeekBDays[weekendDay] = false ;
 			}
 			elementList = xmlElement.SelectNodes("rec");
 			DateTime dt = default(DateTime) ;
