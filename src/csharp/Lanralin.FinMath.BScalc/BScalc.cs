@@ -129,7 +129,7 @@ namespace Lanralin.FinMath.BScalc
 				if (Math.Abs(errr) < (0.0005) )
 					return sigma; // done NR
 				
-				double vega = sqrt1over2pi * Sr * qt * Math.Exp(-0.5 * d1 * d1); // n'(d1) * Sr * sqrt(t)
+				double vega = Ntag(d1) * Sr * qt; // n'(d1) * Sr * sqrt(t)
 				if (Math.Abs(vega) < 0.0000000001) return 0.0;
 				
 				sigma += errr/vega; // Newton - Raphson step
@@ -162,7 +162,7 @@ namespace Lanralin.FinMath.BScalc
 				if (Math.Abs(errr) < (0.0005) )
 					return sigma; // done NR
 				
-				double vega = sqrt1over2pi * Sr * qt * Math.Exp(-0.5 * d1 * d1); // n'(d1) * Sr * sqrt(t)
+				double vega = Ntag(d1) * Sr * qt; // n'(d1) * Sr * sqrt(t)
 				if (Math.Abs(vega) < 0.0000000001) return 0.0;
 				
 				sigma += errr/vega; // Newton - Raphson step
